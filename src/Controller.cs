@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Static facade over KTPlayerPrefs for all persisted progress plus per-session state such as game

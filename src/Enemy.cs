@@ -704,7 +704,7 @@ public class Enemy : MonoBehaviour
             animation.CrossFade(idleAnimName[0]);
         }
 
-        if (type == Constants.EnemyType.kEnemyTurtle && Controller.GetGameType() == Constants.GameType.FREE)
+        if (type == Constants.EnemyType.kEnemyTurtle && Controller.GetGameType() == Constants.GameType.kGameTypeNormal)
         {
             canAttack = false;
         }

@@ -33,6 +33,7 @@ public class GameController : MonoBehaviour
     static GameController sharedInstance;
 
     bool isUsingControls;
+    bool isUsingKeys;
     int collectedCurrency;
     int battleWonCount;
     int adventuresCompleteBonus;
@@ -163,6 +164,7 @@ public class GameController : MonoBehaviour
         yield return new WaitForSeconds(0.5f);
         ((KTCamera)Camera.main.GetComponent(typeof(KTCamera))).enabled = true;
         ((RadarSystem)player.GetComponent(typeof(RadarSystem))).enabled = true;
+        CallEnemyGenerator();
     }
 	
 	// Update is called once per frame
@@ -333,6 +335,21 @@ public class GameController : MonoBehaviour
 
     void CheckKeyboardControls()
     { 
+        if (!isUsingControls)
+        {
+            Vector2 keysValue = new Vector2((Input.GetKey(KeyCode.RightArrow) ? 1 : 0) - (Input.GetKey(KeyCode.LeftArrow) ? 1 : 0),
+                (Input.GetKey(KeyCode.UpArrow) ? 1 : 0) - (Input.GetKey(KeyCode.DownArrow) ? 1 : 0));
+            if (keysValue != Vector2.zero)
+            {
+                Move(keysValue, keysValue.y);
+                isUsingKeys = true;
+            }
+            else if (isUsingKeys)
+            {
+                player.Move(Vector2.zero, Constants.PlayerState.kPlayerIdle);
+                isUsingKeys = false;
+            }
+        }
     }
 
     public static GameController SharedController()
@@ -347,7 +364,7 @@ public class GameController : MonoBehaviour
 
     public int GetEnemyTypeNumber(Constants.EnemyType type)
     {
-        int value = 0;
+        int value = (int)type;
 
         return value;
     }
@@ -536,6 +553,7 @@ public class GameController : MonoBehaviour
         msgBlinkCount = 0;
         msgLabel.gameObject.SetActive(true);
         StartCoroutine(ShowMsg(false));
+        UpdateBattleWonCount();
     }
 
     /// <summary>

@@ -1,0 +1,74 @@
+using System.IO;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// What the screen shows, in words: the active panels and their labels, the stamina left, the shark, the
+/// camera, the follower, each active creature, and the saved progress.
+/// </summary>
+public static class Status
+{
+	static void Describe(Transform t, StringBuilder text)
+	{
+		text.Append(t.name);
+		UILabel label = t.GetComponent<UILabel>();
+		UISlider slider = t.GetComponent<UISlider>();
+		if (label != null)
+		{
+			text.Append(" \"" + label.text + "\"");
+		}
+		if (slider != null)
+		{
+			text.Append(" " + Mathf.Clamp(slider.value * Controller.GetGameTime(), 0f, float.MaxValue).ToString("F1") + " s");
+		}
+		string inner = string.Empty;
+		for (int i = 0; i < t.childCount; i++)
+		{
+			if (t.GetChild(i).gameObject.activeSelf)
+			{
+				StringBuilder child = new StringBuilder();
+				Describe(t.GetChild(i), child);
+				inner += (inner.Length > 0 ? ", " : string.Empty) + child;
+			}
+		}
+		if (inner.Length > 0 && label == null)
+		{
+			text.Append(" [" + inner + "]");
+		}
+	}
+
+	public static void Print(TextWriter output)
+	{
+		GameController gc = GameController.SharedController();
+		StringBuilder screen = new StringBuilder();
+		Describe(gc.currencyLabel.transform.parent, screen);
+		output.WriteLine("-- " + Application.loadedLevelName + " at " + Time.time.ToString("F1") + " s, " + Controller.GetGameType());
+		output.WriteLine("screen: " + screen);
+		Transform shark = gc.player.transform;
+		output.WriteLine("shark: " + shark.position + " facing " + shark.forward + ", speed " + gc.player.rigidbody.velocity.magnitude.ToString("F1") + ", " + gc.player.animation.playing);
+		Transform cam = Camera.main.transform;
+		output.WriteLine("camera: " + cam.position + " looking " + cam.forward);
+		foreach (FollowTarget follower in GameObject.FindObjectsOfType<FollowTarget>())
+		{
+			output.WriteLine("follower: " + follower.transform.position);
+		}
+		foreach (Enemy enemy in GameObject.FindObjectsOfType<Enemy>())
+		{
+			output.WriteLine("creature: " + enemy.name + " " + enemy.Type + " at " + enemy.transform.position + ", " + enemy.animation.playing
+				+ ", health " + enemy.energyBar.valueCurrent + "/" + enemy.energyBar.valueMax + " " + enemy.energyBar.GetComponent<EnergyBarToolkit.FilledRenderer3D>().textureBarColor
+				+ (enemy.renderer == null && enemy.GetComponentInChildren<Renderer>() != null ? ", looks " + enemy.GetComponentInChildren<Renderer>().material : string.Empty));
+		}
+		string stars = string.Empty;
+		for (int i = 1; i <= Controller.maxAdventures; i++)
+		{
+			if (Controller.IsAdventureUnlocked(i))
+			{
+				stars += " " + i + ":" + Controller.GetLevelStars(i);
+			}
+		}
+		output.WriteLine("saved: currency " + Controller.GetCurrency() + ", total kills " + Controller.GetTotalKills() + ", games " + Controller.GetGamePlayCount()
+			+ ", unlocked" + (Controller.IsTurtleUnlocked() ? " turtle" : string.Empty) + (Controller.IsDolphinUnlocked() ? " dolphin" : string.Empty)
+			+ (Controller.IsOrcaUnlocked() ? " orca" : string.Empty) + (Controller.IsOctopusUnlocked() ? " octopus" : string.Empty)
+			+ ", adventures' stars" + stars);
+	}
+}
