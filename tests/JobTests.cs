@@ -130,13 +130,142 @@ public class JobTests
 		Play.Launch("battle");
 		Play.Do("wait 3.1");
 		Assert.Contains("[sound] battle_start", Play.Screen.ToString());
-		for (int i = 0; i < 3; i++)
-		{
-			Assert.NotNull(Play.Hunt(e => e.name.EndsWith("_anim_fbxBig"), 60f));
-		}
+		Assert.NotNull(Play.Hunt(e => e.name.EndsWith("_anim_fbxBig"), 60f));
+		Assert.True(Play.Game.msgLabel.gameObject.activeSelf);
+		Play.Do("wait 2.5");
+		Assert.False(Play.Game.msgLabel.gameObject.activeSelf);
+		Assert.NotNull(Play.Hunt(e => e.name.EndsWith("_anim_fbxBig"), 60f));
+		Assert.NotNull(Play.Hunt(e => e.name.EndsWith("_anim_fbxBig"), 60f));
 		Assert.True(Play.Game.gameOverPanel.activeSelf);
 		Assert.Equal("You Won!", Play.Game.gameOverLabel.text);
 		Assert.Contains("[sound] win", Play.Screen.ToString());
 		Assert.Equal(3, new[] { Controller.IsTurtleUnlocked(), Controller.IsDolphinUnlocked(), Controller.IsOrcaUnlocked(), Controller.IsOctopusUnlocked() }.Count(u => u));
+	}
+
+	[Fact]
+	public void NearbyEnemiesAttackOrFleeAndGiveUpWhenTheSharkIsFar()
+	{
+		Play.Launch("normal");
+		Play.Do("wait 3.6");
+		Enemy fleeing = Play.Provoke(e => !e.canAttack);
+		Assert.NotNull(fleeing);
+		float near = Vector3.Distance(fleeing.transform.position, Play.Shark.position);
+		Play.Do("wait 1");
+		Assert.True(Vector3.Distance(fleeing.transform.position, Play.Shark.position) > near + 3f);
+
+		Enemy attacker = Play.Provoke(e => e.canAttack);
+		Assert.NotNull(attacker);
+		for (int i = 0; i < 500 && attacker.animation.playing != "attack"; i++)
+		{
+			Play.Do("wait 0.02");
+		}
+		float stamina = Stamina;
+		Play.Do("wait 2");
+		Assert.True(stamina - Stamina > 3f / Controller.GetGameTime());
+
+		for (int i = 0; i < 500; i++)
+		{
+			Play.Steer(Play.Shark.position - attacker.transform.position, 0f);
+		}
+		Play.Do("release");
+		Assert.True(attacker.IsSafe && attacker.CanProvoke());
+		Assert.True(fleeing.IsSafe && fleeing.CanProvoke());
+	}
+
+	[Fact]
+	public void BitesLowerTheHealthBarUntilTheCreatureDiesAndPays()
+	{
+		Play.Launch("normal");
+		Play.Do("wait 3.1");
+		Enemy eaten = Play.Hunt(e => e.Type == Constants.EnemyType.kEnemySmallShark, 300f);
+		Assert.NotNull(eaten);
+		Assert.Equal(Color.red, eaten.energyBar.GetComponent<EnergyBarToolkit.FilledRenderer3D>().textureBarColor);
+		Play.Do("wait 0.3");
+		Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "Blood(Clone)");
+		Assert.Contains("[sound] small_shark_death", Play.Screen.ToString());
+		Assert.True(Controller.GetKills((int)Constants.EnemyType.kEnemySmallShark) >= 1);
+		Assert.True(Controller.GetTotalKills() >= 1);
+		Assert.Equal(Controller.GetCurrency().ToString(), Play.Game.currencyLabel.text);
+	}
+
+	[Fact]
+	public void PauseResumeRestartUpgradesAndTheEscapeKey()
+	{
+		Play.Launch("normal");
+		Play.Do("wait 3.1");
+		Play.Do("click PauseGame true");
+		Assert.True(Play.Game.pausePanel.activeSelf);
+		float stamina = Stamina;
+		Vector3 place = Play.Shark.position;
+		Play.Do("move 1 0");
+		Play.Do("wait 2");
+		Play.Do("release");
+		Assert.Equal(stamina, Stamina);
+		Assert.Equal(place, Play.Shark.position);
+		Play.Do("click PauseGame false");
+		Assert.False(Play.Game.pausePanel.activeSelf);
+		Play.Do("wait 1");
+		Assert.True(Stamina < stamina);
+
+		Play.Do("click RestartPressed");
+		Play.Do("wait 0.1");
+		Assert.True(Play.Game.loadingPanel.activeSelf);
+		Assert.Equal(2, Controller.GetGamePlayCount());
+		Play.Do("wait 3.1");
+		Play.Do("click PauseGame true");
+		Assert.False(Play.Do("key escape"));
+		Assert.Equal("MenuScene", Host.MissingScene);
+		Assert.Equal(1f, Time.timeScale);
+
+		Play.Launch("normal");
+		Assert.False(Play.Do("click UpgradesPressed"));
+		Assert.True(Controller.shouldSwitchToUpgrades);
+	}
+
+	[Fact]
+	public void ProgressIsSavedAndFoundOnTheNextLaunch()
+	{
+		string prefs = Play.NewPrefs();
+		Play.LaunchWith(prefs, "normal");
+		Play.Do("wait 3.1");
+		Controller.UpdateStrength();
+		Assert.NotNull(Play.Hunt(e => true, 120f));
+		int currency = Controller.GetCurrency();
+		int kills = Controller.GetTotalKills();
+
+		Play.LaunchWith(prefs, "normal");
+		Play.Do("wait 0.1");
+		Assert.Equal(26, Controller.GetStrength());
+		Assert.Equal(200, Controller.GetStrengthUpgradePrice());
+		Assert.Equal(currency, Controller.GetCurrency());
+		Assert.Equal(kills, Controller.GetTotalKills());
+		Assert.Equal(2, Controller.GetGamePlayCount());
+	}
+
+	[Fact]
+	public void ItRainsOnTheFifthRestart()
+	{
+		Play.Launch("normal");
+		for (int start = 1; start <= 6; start++)
+		{
+			Play.Do("wait 0.1");
+			GameObject[] rain = Object.FindObjectsOfType<EffectsHandler>()[0].rainEffects;
+			Assert.Equal(start == 6 ? 1 : 0, rain.Count(r => r.activeSelf));
+			Play.Do("click RestartPressed");
+		}
+	}
+
+	[Fact]
+	public void CreaturesTakeTheirLooksInTurn()
+	{
+		Play.Launch("normal");
+		Play.Do("wait 60");
+		foreach (bool isMale in new[] { true, false })
+		{
+			int[] counts = Play.Pool.Where(e => e != null).Select(e => e.transform.GetChild(2).GetComponent<EnemyRenderer>())
+				.Where(r => r.isMale == isMale && r.renderer.material != null).GroupBy(r => r.renderer.material).Select(g => g.Count()).ToArray();
+			Assert.Equal(3, counts.Length);
+			Assert.True(counts.Max() - counts.Min() <= 1);
+		}
 	}
 }

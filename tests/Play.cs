@@ -65,6 +65,30 @@ static class Play
 		return v.ToString("R", CultureInfo.InvariantCulture);
 	}
 
+	// One frame with the joystick held toward that way, or let go within the last stretch.
+	public static void Steer(Vector3 way, float stopWithin)
+	{
+		way.y = 0f;
+		Do(way.magnitude < stopWithin ? "release" : "move " + Number(way.normalized.x) + " " + Number(way.normalized.z));
+	}
+
+	// Heads for the nearest idle creature that fits until one that fits is provoked.
+	public static Enemy Provoke(Func<Enemy, bool> which)
+	{
+		for (int frame = 0; frame < 3000; frame++)
+		{
+			Enemy provoked = Creatures(e => which(e) && !e.IsSafe && Alive(e)).FirstOrDefault();
+			if (provoked != null)
+			{
+				Do("release");
+				return provoked;
+			}
+			Enemy idle = Creatures(e => which(e) && e.CanProvoke()).OrderBy(e => Vector3.Distance(e.transform.position, Shark.position)).FirstOrDefault();
+			Steer(idle == null ? Vector3.zero : idle.transform.position - Shark.position, 1f);
+		}
+		return null;
+	}
+
 	public static Transform[] SpawnPoints
 	{
 		get
@@ -104,9 +128,7 @@ static class Play
 				Do("release");
 				continue;
 			}
-			Vector3 d = prey.transform.position - Shark.position;
-			d.y = 0f;
-			Do(d.magnitude < 1.5f ? "release" : "move " + Number(d.normalized.x) + " " + Number(d.normalized.z));
+			Steer(prey.transform.position - Shark.position, 1.5f);
 		}
 		Do("release");
 		return null;

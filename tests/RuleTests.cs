@@ -1,0 +1,203 @@
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Controller's saved progress on a fresh install.
+/// </summary>
+public class ControllerRules
+{
+	public ControllerRules()
+	{
+		typeof(Controller).GetField("isInitialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		Host.PrefsFile = Play.NewPrefs();
+		Controller.Init();
+	}
+
+	[Fact]
+	public void TheFirstRunSetsStartingStatsAndPricesOnlyOnce()
+	{
+		Assert.Equal(new[] { 20, 30, 400 }, new[] { Controller.GetStrength(), Controller.GetSpeed(), Controller.GetStamina() });
+		Assert.Equal(new[] { 1, 1, 1 }, new[] { Controller.GetStrengthPoints(), Controller.GetSpeedPoints(), Controller.GetStaminaPoints() });
+		Assert.Equal(new[] { 100, 100, 100 }, new[] { Controller.GetStrengthUpgradePrice(), Controller.GetSpeedUpgradePrice(), Controller.GetStaminaUpgradePrice() });
+		Assert.Equal(100, Controller.GetRewardVideoValue());
+		Assert.Equal(400, Controller.GetGameTime());
+		Controller.UpdateStamina();
+		typeof(Controller).GetField("isInitialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		Controller.Init();
+		Assert.Equal(500, Controller.GetStamina());
+		Assert.Equal(200, Controller.GetStaminaUpgradePrice());
+	}
+
+	[Fact]
+	public void EachUpgradeRaisesTheStatAndDoublesItsPriceWithPointsCappedAtTen()
+	{
+		Controller.UpdateSpeed();
+		Controller.UpdateSpeed();
+		Assert.Equal(34, Controller.GetSpeed());
+		Assert.Equal(400, Controller.GetSpeedUpgradePrice());
+		Assert.Equal(3, Controller.GetSpeedPoints());
+		for (int i = 0; i < 12; i++)
+		{
+			Controller.UpdateStrength();
+		}
+		Assert.Equal(20 + 12 * 6, Controller.GetStrength());
+		Assert.Equal(100 << 12, Controller.GetStrengthUpgradePrice());
+		Assert.Equal(10, Controller.GetStrengthPoints());
+	}
+
+	[Fact]
+	public void SpendingLowersTheBalanceButNotTheLifetimeTotal()
+	{
+		Controller.UpdateCurrency(300);
+		Controller.UpdateCurrency(-100);
+		Assert.Equal(200, Controller.GetCurrency());
+		Assert.Equal(300, Controller.GetTotalCurrency());
+	}
+
+	[Fact]
+	public void TheCyclingValuesWrapAround()
+	{
+		Assert.Equal(new[] { 0, 1, 2, 0 }, Enumerable.Range(0, 4).Select(i => Controller.GetMaleMatValue()).ToArray());
+		Assert.Equal(new[] { 0, 1 }, Enumerable.Range(0, 2).Select(i => Controller.GetFemaleMatValue()).ToArray());
+		Assert.Equal(new[] { 1, 2, 3, 0 }, Enumerable.Range(0, 4).Select(i => { Controller.SetDayTimeValue(); return Controller.GetDayTimeValue(); }).ToArray());
+		Assert.Equal(new[] { 1, 0 }, Enumerable.Range(0, 2).Select(i => { Controller.UpdateCombinationValue(); return Controller.GetCombinationValue(); }).ToArray());
+		Assert.Equal(new[] { 1, 0 }, Enumerable.Range(0, 2).Select(i => { Controller.SetPlayerAttackType(); return Controller.GetPlayerAttackType(); }).ToArray());
+		Assert.Equal(new[] { 200, 400, 600, 800, 1000, 1000 }, Enumerable.Range(0, 6).Select(i => { Controller.UpdateRewardVideoValue(); return Controller.GetRewardVideoValue(); }).ToArray());
+		Assert.Equal(new[] { 0, 1, 2 }, Enumerable.Range(0, 3).Select(i => { int n = Controller.GetRainCount(); Controller.SetRainCount(); return n; }).ToArray());
+	}
+
+	[Fact]
+	public void AdventuresUnlockOnceAndKeepTheirStars()
+	{
+		Assert.True(Controller.IsAdventureUnlocked(1));
+		Assert.False(Controller.IsAdventureUnlocked(2));
+		Controller.UnlockAdventure(2);
+		Assert.Equal(-1, Controller.GetLevelStars(2));
+		Controller.SetAventureStars(2, 3);
+		Controller.UnlockAdventure(2);
+		Assert.Equal(3, Controller.GetLevelStars(2));
+		Assert.False(Controller.IsAdventureUnlocked(3));
+	}
+
+	[Fact]
+	public void KillsAreKeptByTypeAndTheTotalCountsTypesOneToNine()
+	{
+		Controller.UpdateKills((int)Constants.EnemyType.kEnemyMale, 2);
+		Controller.UpdateKills((int)Constants.EnemyType.kEnemyDolphin, 1);
+		Controller.UpdateKills((int)Constants.EnemyType.kEnemyOrca, 5);
+		Controller.UpdateKills((int)Constants.EnemyType.kEnemyNone, 5);
+		Assert.Equal(2, Controller.GetKills((int)Constants.EnemyType.kEnemyMale));
+		Assert.Equal(3, Controller.GetTotalKills());
+	}
+}
+
+/// <summary>
+/// The rules that the scene's jobs rest on: adventure counting, game over, the generator's batches and
+/// pool, and a creature's damage.
+/// </summary>
+public class GameRules
+{
+	[Fact]
+	public void LandAndBeachPeopleCountForPeopleTargetsAndCountsStopAtZero()
+	{
+		Play.Launch("adventure", "9");
+		Play.Do("wait 3.1");
+		Play.Do("click AdventuresPlayClicked");
+		for (int i = 0; i < 10; i++)
+		{
+			Play.Game.UpdateData(60, Constants.EnemyType.kEnemyFemaleSwimmer);
+		}
+		Assert.False(Play.Game.adventuresPanel.gameObject.activeSelf);
+		for (int i = 0; i < 11; i++)
+		{
+			Play.Game.UpdateData(50, Constants.EnemyType.kEnemyFemaleBeach, Constants.ExtraType.kExtraOnBeach);
+		}
+		Assert.Equal("Adventure Complete", Play.Game.adventuresPanel.titleLabel.text);
+		Assert.Equal((10 * 60 + 11 * 50 + 800).ToString(), Play.Game.currencyLabel.text);
+		Assert.Equal(3, Controller.GetLevelStars(9));
+		Assert.True(Controller.IsAdventureUnlocked(10));
+	}
+
+	[Fact]
+	public void AFailedAdventureOffersRetryAndStaysOver()
+	{
+		Play.Launch("adventure", "1");
+		Play.Do("wait 3.1");
+		Play.Do("click AdventuresPlayClicked");
+		Play.Do("wait 401");
+		Assert.Equal("Adventure Failed", Play.Game.adventuresPanel.titleLabel.text);
+		Assert.True(Play.Game.adventuresPanel.retryButton.activeSelf);
+		Assert.False(Play.Game.adventuresPanel.nextButton.activeSelf);
+		Assert.Contains("[sound] lose", Play.Screen.ToString());
+		Play.Game.UpdateData(60, Constants.EnemyType.kEnemyFemaleSwimmer);
+		Play.Game.UpdateData(60, Constants.EnemyType.kEnemyFemaleSwimmer);
+		Assert.Equal("Adventure Failed", Play.Game.adventuresPanel.titleLabel.text);
+		Assert.False(Controller.IsAdventureUnlocked(2));
+	}
+
+	[Fact]
+	public void BatchesAreThreeToFiveUntilFiveOrFewerSlotsAreLeftThenOne()
+	{
+		Play.Launch("normal");
+		Play.Do("wait 3.6");
+		FieldInfo total = typeof(EnemyGenerator).GetField("totalEnemies", BindingFlags.Instance | BindingFlags.NonPublic);
+		int last = (int)total.GetValue(Play.Game.enemyGenerator);
+		Assert.InRange(last, 3, 5);
+		bool sawSingle = false;
+		for (int frame = 0; frame < 10000; frame++)
+		{
+			Play.Do("wait 0.02");
+			int now = (int)total.GetValue(Play.Game.enemyGenerator);
+			if (now > last)
+			{
+				Assert.Equal(38 - last > 5, now - last >= 3);
+				Assert.InRange(now - last, 1, 5);
+				sawSingle |= now - last == 1;
+			}
+			last = now;
+		}
+		Assert.True(sawSingle);
+	}
+
+	[Fact]
+	public void EatenPeopleWithAnExtraLeaveThePool()
+	{
+		Play.Launch("normal");
+		Play.Do("wait 3.6");
+		Enemy eaten = Play.Hunt(e => e.extra != Constants.ExtraType.kExtraNone, 200f);
+		Assert.NotNull(eaten);
+		GameObject body = eaten.gameObject;
+		for (int i = 0; i < 500 && body.activeSelf; i++)
+		{
+			Play.Steer(Play.Shark.position - body.transform.position, 0f);
+		}
+		Play.Do("wait 0.1");
+		Assert.False(body.activeSelf);
+		Assert.True(eaten == null);
+		Assert.Equal(37, Play.Pool.Count(e => e != null));
+	}
+
+	[Fact]
+	public void DamageTurnsTheBarRedAt35AndKillsOnlyOnce()
+	{
+		Play.Launch("normal");
+		Play.Do("wait 60");
+		Enemy e = Play.Creatures(c => c.maxHealth > 36 && c.energyBar.valueCurrent == c.maxHealth).First();
+		EnergyBarToolkit.FilledRenderer3D bar = e.energyBar.GetComponent<EnergyBarToolkit.FilledRenderer3D>();
+		int kills = Controller.GetKills((int)e.Type);
+		e.ApplyDamage(e.maxHealth - 36);
+		Assert.Equal(Color.green, bar.textureBarColor);
+		e.ApplyDamage(1);
+		Assert.Equal(35, e.energyBar.valueCurrent);
+		Assert.Equal(Color.red, bar.textureBarColor);
+		int currency = Controller.GetCurrency();
+		e.ApplyDamage(35);
+		Assert.Equal(currency + e.rewardValue, Controller.GetCurrency());
+		Assert.Equal(kills + 1, Controller.GetKills((int)e.Type));
+		e.ApplyDamage(35);
+		Assert.Equal(currency + e.rewardValue, Controller.GetCurrency());
+		Assert.False(e.CanProvoke());
+	}
+}
