@@ -1,5 +1,5 @@
+using System.Collections.Generic;
 using System.IO;
-using System.Text;
 using UnityEngine;
 
 /// <summary>
@@ -8,42 +8,35 @@ using UnityEngine;
 /// </summary>
 public static class Status
 {
-	static void Describe(Transform t, StringBuilder text)
+	static string Describe(Transform t)
 	{
-		text.Append(t.name);
+		string text = t.name;
 		UILabel label = t.GetComponent<UILabel>();
 		UISlider slider = t.GetComponent<UISlider>();
 		if (label != null)
 		{
-			text.Append(" \"" + label.text + "\"");
+			text += " \"" + label.text + "\"";
 		}
 		if (slider != null)
 		{
-			text.Append(" " + Mathf.Clamp(slider.value * Controller.GetGameTime(), 0f, float.MaxValue).ToString("F1") + " s");
+			text += " " + (slider.value * Controller.GetGameTime()).ToString("F1") + " s left";
 		}
-		string inner = string.Empty;
+		List<string> shown = new List<string>();
 		for (int i = 0; i < t.childCount; i++)
 		{
 			if (t.GetChild(i).gameObject.activeSelf)
 			{
-				StringBuilder child = new StringBuilder();
-				Describe(t.GetChild(i), child);
-				inner += (inner.Length > 0 ? ", " : string.Empty) + child;
+				shown.Add(Describe(t.GetChild(i)));
 			}
 		}
-		if (inner.Length > 0 && label == null)
-		{
-			text.Append(" [" + inner + "]");
-		}
+		return shown.Count > 0 ? text + " [" + string.Join(", ", shown) + "]" : text;
 	}
 
 	public static void Print(TextWriter output)
 	{
 		GameController gc = GameController.SharedController();
-		StringBuilder screen = new StringBuilder();
-		Describe(gc.currencyLabel.transform.parent, screen);
 		output.WriteLine("-- " + Application.loadedLevelName + " at " + Time.time.ToString("F1") + " s, " + Controller.GetGameType());
-		output.WriteLine("screen: " + screen);
+		output.WriteLine("screen: " + Describe(gc.currencyLabel.transform.parent));
 		Transform shark = gc.player.transform;
 		output.WriteLine("shark: " + shark.position + " facing " + shark.forward + ", speed " + gc.player.rigidbody.velocity.magnitude.ToString("F1") + ", " + gc.player.animation.playing);
 		Transform cam = Camera.main.transform;
@@ -56,7 +49,7 @@ public static class Status
 		{
 			output.WriteLine("creature: " + enemy.name + " " + enemy.Type + " at " + enemy.transform.position + ", " + enemy.animation.playing
 				+ ", health " + enemy.energyBar.valueCurrent + "/" + enemy.energyBar.valueMax + " " + enemy.energyBar.GetComponent<EnergyBarToolkit.FilledRenderer3D>().textureBarColor
-				+ (enemy.renderer == null && enemy.GetComponentInChildren<Renderer>() != null ? ", looks " + enemy.GetComponentInChildren<Renderer>().material : string.Empty));
+				+ ", looks " + enemy.GetComponentInChildren<Renderer>().material);
 		}
 		string stars = string.Empty;
 		for (int i = 1; i <= Controller.maxAdventures; i++)

@@ -32,7 +32,7 @@ public class KTPlayer : MonoBehaviour
             Mathf.Clamp(transform.position.z, zDownLimit, zUpLimit));
 
         touchingEnemies.RemoveAll(enemy => enemy == null || !enemy.gameObject.activeInHierarchy);
-        if (touchingEnemies.Count > 0 && CanTakeDamage() && !isKeptStill && Time.time >= nextBiteTime)
+        if (touchingEnemies.Count > 0 && CanTakeDamage() && Time.time >= nextBiteTime)
         {
             animation.CrossFade(attackAnimName);
             nextBiteTime = Time.time + animation.GetClip(attackAnimName).length;

@@ -18,7 +18,7 @@ namespace UnityEngine
 		static readonly List<Invocation> invokes = new List<Invocation>();
 		static readonly List<Object> toDestroy = new List<Object>();
 		static Dictionary<(Collider, Collider), bool> contacts = new Dictionary<(Collider, Collider), bool>();
-		static readonly Dictionary<(Type, string), Action<MonoBehaviour, object>> messages = new Dictionary<(Type, string), Action<MonoBehaviour, object>>();
+		static readonly Dictionary<(Type, string), (Action<MonoBehaviour, object>, bool)> messages = new Dictionary<(Type, string), (Action<MonoBehaviour, object>, bool)>();
 
 		class Invocation
 		{
@@ -44,12 +44,13 @@ namespace UnityEngine
 			return null;
 		}
 
-		// Calls a message on one behaviour, as Unity does, whatever its access; false if it has none.
+		// Calls a message on one behaviour, as Unity does, whatever its access; false if it has none. A
+		// method that needs a value it was not given is not called, and the log says so.
 		internal static bool Call(MonoBehaviour b, string name, object arg = null)
 		{
 			Type type = b.GetType();
-			Action<MonoBehaviour, object> call;
-			if (!messages.TryGetValue((type, name), out call))
+			(Action<MonoBehaviour, object>, bool) found;
+			if (!messages.TryGetValue((type, name), out found))
 			{
 				MethodInfo m = FindMethod(type, name);
 				if (m != null)
@@ -57,15 +58,20 @@ namespace UnityEngine
 					ParameterExpression self = Expression.Parameter(typeof(MonoBehaviour)), value = Expression.Parameter(typeof(object));
 					ParameterInfo[] ps = m.GetParameters();
 					Expression[] args = ps.Length == 0 ? new Expression[0] : new Expression[] { Expression.Convert(value, ps[0].ParameterType) };
-					call = Expression.Lambda<Action<MonoBehaviour, object>>(Expression.Call(Expression.Convert(self, type), m, args), self, value).Compile();
+					found = (Expression.Lambda<Action<MonoBehaviour, object>>(Expression.Call(Expression.Convert(self, type), m, args), self, value).Compile(), ps.Length == 1 && ps[0].ParameterType.IsValueType);
 				}
-				messages[(type, name)] = call;
+				messages[(type, name)] = found;
 			}
-			if (call == null)
+			if (found.Item1 == null)
 			{
 				return false;
 			}
-			call(b, arg);
+			if (found.Item2 && arg == null)
+			{
+				Host.Log.WriteLine("Failed to call function " + name + " of class " + type.Name + ": it requires a value");
+				return true;
+			}
+			found.Item1(b, arg);
 			return true;
 		}
 

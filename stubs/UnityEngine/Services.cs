@@ -31,7 +31,6 @@ namespace UnityEngine
 		static System.Random generator = new System.Random();
 		public static int seed { set { generator = new System.Random(value); } }
 		public static int Range(int min, int max) { return max <= min ? min : generator.Next(min, max); }
-		public static float Range(float min, float max) { return min + (float)generator.NextDouble() * (max - min); }
 	}
 
 	public static class Application
@@ -116,7 +115,6 @@ namespace UnityEngine
 			return values.TryGetValue(key, out v) ? v : defaultValue;
 		}
 		public static void SetString(string key, string value) { values[key] = value; Save(); }
-		public static void DeleteAll() { values.Clear(); Save(); }
 	}
 
 	// Queries against the active box colliders; a ray that starts inside a box does not hit it.
@@ -162,7 +160,7 @@ namespace UnityEngine
 					best = near;
 					float s = axis == 0 ? -dir.x : axis == 1 ? -dir.y : -dir.z;
 					Vector3 normal = axis == 0 ? Vector3.right : axis == 1 ? Vector3.up : Vector3.forward;
-					hitInfo = new RaycastHit { collider = c, distance = near, point = origin + dir * near, normal = normal * Math.Sign(s) };
+					hitInfo = new RaycastHit { collider = c, point = origin + dir * near, normal = normal * Math.Sign(s) };
 				}
 			}
 			return hitInfo.collider != null;
