@@ -155,10 +155,10 @@ public static class GameScene
 			Creature("female_swimmer", prefabs.transform, Vector3.zero, false, Constants.EnemyType.kEnemyFemaleSwimmer, none, 20, 60, false, 0, 250, blood),
 			Creature("female_beach", prefabs.transform, Vector3.zero, false, Constants.EnemyType.kEnemyFemaleBeach, Constants.ExtraType.kExtraOnBeach, 20, 50, false, 0, 250, blood),
 			Creature("female_land", prefabs.transform, Vector3.zero, false, Constants.EnemyType.kEnemyFemaleLand, Constants.ExtraType.kExtraOnLand, 20, 50, false, 0, 250, blood),
-			Creature("small_shark", prefabs.transform, Vector3.zero, false, Constants.EnemyType.kEnemySmallShark, none, 60, 100, true, 10, 400, blood),
-			Creature("big_shark", prefabs.transform, Vector3.zero, false, Constants.EnemyType.kEnemyBigShark, none, 100, 200, true, 20, 400, blood),
-			Creature("eagle", prefabs.transform, Vector3.zero, false, Constants.EnemyType.kEnemyEagle, none, 40, 150, true, 10, 500, blood),
-			Creature("turtle", prefabs.transform, Vector3.zero, false, Constants.EnemyType.kEnemyTurtle, none, 60, 120, true, 10, 300, blood),
+			Creature("small_shark", prefabs.transform, Vector3.zero, false, Constants.EnemyType.kEnemySmallShark, none, 60, 100, true, 2, 400, blood),
+			Creature("big_shark", prefabs.transform, Vector3.zero, false, Constants.EnemyType.kEnemyBigShark, none, 100, 200, true, 4, 400, blood),
+			Creature("eagle", prefabs.transform, Vector3.zero, false, Constants.EnemyType.kEnemyEagle, none, 40, 150, true, 2, 500, blood),
+			Creature("turtle", prefabs.transform, Vector3.zero, false, Constants.EnemyType.kEnemyTurtle, none, 60, 120, true, 2, 300, blood),
 			Creature("dolphin", prefabs.transform, Vector3.zero, false, Constants.EnemyType.kEnemyDolphin, none, 60, 120, false, 0, 450, blood)
 		};
 
@@ -192,7 +192,7 @@ public static class GameScene
 		Vector3[] bossPlaces = { new Vector3(-60f, 0f, -60f), new Vector3(60f, 0f, -60f), new Vector3(-60f, 0f, -130f), new Vector3(60f, 0f, -130f) };
 		for (int i = 0; i < bossNames.Length; i++)
 		{
-			Creature(bossNames[i], bosses.transform, bossPlaces[i], true, bossTypes[i], none, 120, 500, true, 20, 400, blood).createdAtRunTime = false;
+			Creature(bossNames[i], bosses.transform, bossPlaces[i], true, bossTypes[i], none, 120, 500, true, 4, 400, blood).createdAtRunTime = false;
 		}
 
 		// The screen.

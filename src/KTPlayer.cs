@@ -141,6 +141,9 @@ public class KTPlayer : MonoBehaviour
 
     public void TakeDamage()
     {
-        animation.CrossFade(damageAnimName);
+        if (state != Constants.PlayerState.kPlayerDead)
+        {
+            animation.CrossFade(damageAnimName);
+        }
     }
 }

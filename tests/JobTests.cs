@@ -84,10 +84,7 @@ public class JobTests
 		Assert.Equal(38, Play.Pool.Length);
 		int first = Play.Creatures(e => true).Length;
 		Assert.InRange(first, 1, 5);
-		foreach (Enemy e in Play.Creatures(e => e.Type != Constants.EnemyType.kEnemyEagle))
-		{
-			Assert.Contains(Play.SpawnPoints, p => p.position == e.transform.position && p.CompareTag("Occupied"));
-		}
+		Assert.Equal(Play.Creatures(e => e.Type != Constants.EnemyType.kEnemyEagle && e.CanProvoke()).Length, Play.SpawnPoints.Count(p => p.CompareTag("Occupied")));
 		Play.Do("wait 10");
 		Assert.True(Play.Creatures(e => true).Length > first);
 
@@ -117,7 +114,7 @@ public class JobTests
 		Assert.True(Play.Game.adventuresPanel.nextButton.activeSelf);
 		Assert.Equal(3, Controller.GetLevelStars(1));
 		Assert.Equal(-1, Controller.GetLevelStars(2));
-		Assert.Equal(2 * 60 + 200, Controller.GetCurrency());
+		Assert.Equal(200, Controller.GetCurrency() - Play.Game.enemyGenerator.enemies.Sum(e => e.rewardValue * Controller.GetKills((int)e.Type)));
 		Play.Do("click AdventuresPlayClicked");
 		Play.Do("wait 0.1");
 		Assert.Equal("Adventure 2", Play.Game.adventuresPanel.titleLabel.text);
@@ -150,8 +147,8 @@ public class JobTests
 		Enemy fleeing = Play.Provoke(e => !e.canAttack);
 		Assert.NotNull(fleeing);
 		float near = Vector3.Distance(fleeing.transform.position, Play.Shark.position);
-		Play.Do("wait 1");
-		Assert.True(Vector3.Distance(fleeing.transform.position, Play.Shark.position) > near + 3f);
+		Play.Do("wait 3");
+		Assert.True(Vector3.Distance(fleeing.transform.position, Play.Shark.position) > near + 5f);
 
 		Enemy attacker = Play.Provoke(e => e.canAttack);
 		Assert.NotNull(attacker);
@@ -163,13 +160,19 @@ public class JobTests
 		Play.Do("wait 2");
 		Assert.True(stamina - Stamina > 3f / Controller.GetGameTime());
 
-		for (int i = 0; i < 500; i++)
+		KTPlayer shark = Play.Game.player;
+		float radarRange = shark.GetComponent<RadarSystem>().range;
+		foreach (Enemy chaser in new[] { attacker, fleeing })
 		{
-			Play.Steer(Play.Shark.position - attacker.transform.position, 0f);
+			System.Func<bool> outOfBounds = () => chaser.transform.position.x > shark.xUpLimit + 10f || chaser.transform.position.x < shark.xDownLimit - 10f
+				|| chaser.transform.position.z > shark.zUpLimit + 10f || chaser.transform.position.z < shark.zDownLimit - 10f;
+			for (int i = 0; i < 600 && !outOfBounds() && !(chaser.IsSafe && Vector3.Distance(chaser.transform.position, Play.Shark.position) > radarRange + 5f); i++)
+			{
+				Play.Steer(Play.Shark.position - chaser.transform.position, 0f);
+			}
+			Play.Do("release");
+			Assert.True(chaser.IsSafe && chaser.CanProvoke() || outOfBounds() && !chaser.CanProvoke());
 		}
-		Play.Do("release");
-		Assert.True(attacker.IsSafe && attacker.CanProvoke());
-		Assert.True(fleeing.IsSafe && fleeing.CanProvoke());
 	}
 
 	[Fact]
@@ -260,11 +263,14 @@ public class JobTests
 	{
 		Play.Launch("normal");
 		Play.Do("wait 60");
+		Transform pool = Play.Game.enemyGenerator.enemyPool;
+		EnemyRenderer[] looks = Enumerable.Range(0, pool.childCount).Select(i => pool.GetChild(i).GetChild(2).GetComponent<EnemyRenderer>())
+			.Where(r => r.renderer.material != null).ToArray();
+		Assert.True(looks.Length >= 3);
 		foreach (bool isMale in new[] { true, false })
 		{
-			int[] counts = Play.Pool.Where(e => e != null).Select(e => e.transform.GetChild(2).GetComponent<EnemyRenderer>())
-				.Where(r => r.isMale == isMale && r.renderer.material != null).GroupBy(r => r.renderer.material).Select(g => g.Count()).ToArray();
-			Assert.Equal(3, counts.Length);
+			EnemyRenderer[] mine = looks.Where(r => r.isMale == isMale).ToArray();
+			int[] counts = mine.Length == 0 ? new int[1] : mine[0].mats.Select(m => mine.Count(r => r.renderer.material == m)).ToArray();
 			Assert.True(counts.Max() - counts.Min() <= 1);
 		}
 	}

@@ -72,19 +72,19 @@ static class Play
 		Do(way.magnitude < stopWithin ? "release" : "move " + Number(way.normalized.x) + " " + Number(way.normalized.z));
 	}
 
-	// Heads for the nearest idle creature that fits until one that fits is provoked.
+	// Heads for the nearest idle creature that fits until the radar provokes it.
 	public static Enemy Provoke(Func<Enemy, bool> which)
 	{
+		Enemy target = null;
 		for (int frame = 0; frame < 3000; frame++)
 		{
-			Enemy provoked = Creatures(e => which(e) && !e.IsSafe && Alive(e)).FirstOrDefault();
-			if (provoked != null)
+			if (target != null && !target.IsSafe && Alive(target))
 			{
 				Do("release");
-				return provoked;
+				return target;
 			}
-			Enemy idle = Creatures(e => which(e) && e.CanProvoke()).OrderBy(e => Vector3.Distance(e.transform.position, Shark.position)).FirstOrDefault();
-			Steer(idle == null ? Vector3.zero : idle.transform.position - Shark.position, 1f);
+			target = Creatures(e => which(e) && e.CanProvoke()).OrderBy(e => Vector3.Distance(e.transform.position, Shark.position)).FirstOrDefault();
+			Steer(target == null ? Vector3.zero : target.transform.position - Shark.position, 1f);
 		}
 		return null;
 	}
@@ -107,28 +107,29 @@ static class Play
 		}
 	}
 
-	// Steers the joystick at the nearest living creature that fits, and stops on top of it, until it
-	// is eaten; null if none is eaten in time.
+	static Enemy Nearest(Func<Enemy, bool> which)
+	{
+		KTPlayer shark = Game.player;
+		return Creatures(e => which(e) && Alive(e) && Mathf.Clamp(e.transform.position.x, shark.xDownLimit, shark.xUpLimit) == e.transform.position.x
+			&& Mathf.Clamp(e.transform.position.z, shark.zDownLimit, shark.zUpLimit) == e.transform.position.z)
+			.OrderBy(e => Vector3.Distance(e.transform.position, Shark.position)).FirstOrDefault();
+	}
+
+	// Steers the joystick at the nearest living creature within reach that fits, eating the nearest
+	// other one while none fits, and stops on top of it; the first one that fits to be eaten, or null
+	// if none is in time.
 	public static Enemy Hunt(Func<Enemy, bool> which, float seconds)
 	{
 		Enemy prey = null;
 		for (int frame = 0; frame < seconds / Time.frameLength; frame++)
 		{
-			if (prey != null && prey.energyBar.valueCurrent <= 0)
+			if (prey != null && prey.energyBar.valueCurrent <= 0 && which(prey))
 			{
 				Do("release");
 				return prey;
 			}
-			if (!Alive(prey))
-			{
-				prey = Creatures(e => which(e) && Alive(e)).OrderBy(e => Vector3.Distance(e.transform.position, Shark.position)).FirstOrDefault();
-			}
-			if (prey == null)
-			{
-				Do("release");
-				continue;
-			}
-			Steer(prey.transform.position - Shark.position, 1.5f);
+			prey = Nearest(which) ?? (Alive(prey) ? prey : Nearest(e => true));
+			Steer(prey == null ? Vector3.zero : prey.transform.position - Shark.position, 1.5f);
 		}
 		Do("release");
 		return null;

@@ -419,7 +419,7 @@ namespace UnityEngine
 		}
 
 		// Moves every body by its velocity, then tells both sides of each pair of boxes that starts or
-		// stops overlapping: collision messages when both are solid, trigger messages otherwise.
+		// stops touching: collision messages when both are solid, trigger messages otherwise.
 		static void PhysicsStep(float dt)
 		{
 			foreach (Rigidbody body in FindAll<Rigidbody>())
@@ -430,8 +430,9 @@ namespace UnityEngine
 				v = new Vector3((k & RigidbodyConstraints.FreezePositionX) != 0 ? 0 : v.x, (k & RigidbodyConstraints.FreezePositionY) != 0 ? 0 : v.y, (k & RigidbodyConstraints.FreezePositionZ) != 0 ? 0 : v.z);
 				body.transform.position += v;
 			}
+			// Boxes closer than Unity's default contact offset, 0.01, touch.
 			List<Collider> colliders = FindAll<Collider>().FindAll(c => c.enabled);
-			Bounds[] boxes = colliders.ConvertAll(c => c.bounds).ToArray();
+			Bounds[] boxes = colliders.ConvertAll(c => new Bounds(c.bounds.center, c.bounds.size + new Vector3(0.01f, 0.01f, 0.01f))).ToArray();
 			Rigidbody[] bodies = colliders.ConvertAll(BodyOf).ToArray();
 			Dictionary<(Collider, Collider), bool> now = new Dictionary<(Collider, Collider), bool>();
 			List<(Collider, Collider)> entered = new List<(Collider, Collider)>();

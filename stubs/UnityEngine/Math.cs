@@ -55,7 +55,8 @@ namespace UnityEngine
 			Vector3 axis = Cross(na, nb);
 			if (axis.magnitude < 1E-05f)
 			{
-				axis = Math.Abs(na.y) < 0.99f ? Cross(na, up) : Cross(na, right);
+				// Opposite directions: turn about the axis nearest to up, level for a creature on the ground.
+				axis = Math.Abs(na.y) < 0.99f ? Cross(Cross(na, up), na) : right;
 			}
 			return Quaternion.AngleAxis(angle * t * Mathf.Rad2Deg, axis) * na * (ma + (mb - ma) * t);
 		}
