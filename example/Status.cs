@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// What the screen shows, in words: the active panels and their labels, the stamina left, the shark, the
-/// camera, the follower, each active creature, and the saved progress.
+/// camera, the weather, the follower, each active creature, and the saved progress.
 /// </summary>
 public static class Status
 {
@@ -41,6 +41,11 @@ public static class Status
 		output.WriteLine("shark: " + shark.position + " facing " + shark.forward + ", speed " + gc.player.rigidbody.velocity.magnitude.ToString("F1") + ", " + gc.player.animation.playing);
 		Transform cam = Camera.main.transform;
 		output.WriteLine("camera: " + cam.position + " looking " + cam.forward);
+		foreach (EffectsHandler effects in GameObject.FindObjectsOfType<EffectsHandler>())
+		{
+			GameObject rain = System.Array.Find(effects.rainEffects, r => r.activeSelf);
+			output.WriteLine("weather: " + (rain == null ? "clear" : rain.name));
+		}
 		foreach (FollowTarget follower in GameObject.FindObjectsOfType<FollowTarget>())
 		{
 			output.WriteLine("follower: " + follower.transform.position);
