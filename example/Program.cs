@@ -87,14 +87,14 @@ public static class Program
 				{
 					Receiver().SendMessage("On_JoystickMoveStart", joystick);
 				}
-				return Wait(Time.frameLength);
+				return Wait(Time.fixedDeltaTime);
 			case "release":
 				if (joystick != null)
 				{
 					Receiver().SendMessage("On_JoystickMoveEnd", joystick);
 					joystick = null;
 				}
-				return Wait(Time.frameLength);
+				return Wait(Time.fixedDeltaTime);
 			case "click":
 				try
 				{
@@ -104,16 +104,16 @@ public static class Program
 				{
 					Host.Output.WriteLine("no button sends " + words[1]);
 				}
-				return Wait(Time.frameLength);
+				return Wait(Time.fixedDeltaTime);
 			case "key":
 				Host.Press(KeyCode.Escape);
-				return Wait(Time.frameLength);
+				return Wait(Time.fixedDeltaTime);
 			case "hold":
 				Host.Hold(Arrow(words[1]));
-				return Wait(Time.frameLength);
+				return Wait(Time.fixedDeltaTime);
 			case "letgo":
 				Host.LetGo(Arrow(words[1]));
-				return Wait(Time.frameLength);
+				return Wait(Time.fixedDeltaTime);
 			case "status":
 				Status.Print(Host.Output);
 				return true;
@@ -125,7 +125,7 @@ public static class Program
 	// EasyTouch sends On_JoystickMove every frame while the stick is held.
 	public static bool Wait(float seconds)
 	{
-		for (int i = (int)Math.Round(seconds / Time.frameLength); i > 0; i--)
+		for (int i = (int)Math.Round(seconds / Time.fixedDeltaTime); i > 0; i--)
 		{
 			if (joystick != null)
 			{

@@ -121,7 +121,7 @@ static class Play
 	public static Enemy Hunt(Func<Enemy, bool> which, float seconds)
 	{
 		Enemy prey = null;
-		for (int frame = 0; frame < seconds / Time.frameLength; frame++)
+		for (int frame = 0; frame < seconds / Time.fixedDeltaTime; frame++)
 		{
 			if (prey != null && prey.energyBar.valueCurrent <= 0 && which(prey))
 			{

@@ -1,6 +1,7 @@
 // The engine stand-in's own host, in place of the Unity player: it registers scene builders (what the
-// editor's scenes would hold), loads scenes, steps frames of 0.02 s and presses, holds and lets go of
-// keys. Output is the screen and the speaker; Log is where print goes.
+// editor's scenes would hold), loads scenes, steps frames (each Time.fixedDeltaTime times Time.timeScale
+// of game time) and presses, holds and lets go of keys. Output is the screen and the speaker; Log is
+// where print goes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,18 +48,6 @@ namespace UnityEngine
 			if (Application.levelToLoad != null)
 			{
 				LoadScene(Application.levelToLoad);
-			}
-			return MissingScene == null;
-		}
-
-		public static bool Run(float seconds)
-		{
-			for (int i = (int)Math.Round(seconds / Time.frameLength); i > 0; i--)
-			{
-				if (!Step())
-				{
-					return false;
-				}
 			}
 			return MissingScene == null;
 		}

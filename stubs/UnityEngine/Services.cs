@@ -12,10 +12,10 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		public const float frameLength = 0.02f;
+		public static float fixedDeltaTime = 0.02f;
 		internal static double now;
 		public static float timeScale = 1f;
-		public static float deltaTime { get { return frameLength * timeScale; } }
+		public static float deltaTime { get { return fixedDeltaTime * timeScale; } }
 		public static float time { get { return (float)now; } }
 	}
 
