@@ -17,7 +17,7 @@ namespace UnityEngine
 		static readonly List<Coroutine> routines = new List<Coroutine>();
 		static readonly List<Invocation> invokes = new List<Invocation>();
 		static readonly List<Object> toDestroy = new List<Object>();
-		static Dictionary<(Collider, Collider), bool> contacts = new Dictionary<(Collider, Collider), bool>();
+		static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
 		static readonly Dictionary<(Type, string), (Action<MonoBehaviour, object>, bool)> messages = new Dictionary<(Type, string), (Action<MonoBehaviour, object>, bool)>();
 
 		class Invocation
@@ -434,7 +434,7 @@ namespace UnityEngine
 			List<Collider> colliders = FindAll<Collider>().FindAll(c => c.enabled);
 			Bounds[] boxes = colliders.ConvertAll(c => new Bounds(c.bounds.center, c.bounds.size + new Vector3(0.01f, 0.01f, 0.01f))).ToArray();
 			Rigidbody[] bodies = colliders.ConvertAll(BodyOf).ToArray();
-			Dictionary<(Collider, Collider), bool> now = new Dictionary<(Collider, Collider), bool>();
+			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
 			List<(Collider, Collider)> entered = new List<(Collider, Collider)>();
 			for (int i = 0; i < colliders.Count; i++)
 			{
@@ -443,8 +443,8 @@ namespace UnityEngine
 					if ((bodies[i] != null || bodies[j] != null) && bodies[i] != bodies[j] && boxes[i].Intersects(boxes[j]))
 					{
 						(Collider, Collider) pair = (colliders[i], colliders[j]);
-						now[pair] = true;
-						if (!contacts.ContainsKey(pair))
+						now.Add(pair);
+						if (!contacts.Contains(pair))
 						{
 							entered.Add(pair);
 						}
@@ -452,9 +452,9 @@ namespace UnityEngine
 				}
 			}
 			List<(Collider, Collider)> left = new List<(Collider, Collider)>();
-			foreach ((Collider, Collider) pair in contacts.Keys)
+			foreach ((Collider, Collider) pair in contacts)
 			{
-				if (!now.ContainsKey(pair) && !pair.Item1.destroyed && !pair.Item2.destroyed && pair.Item1.go.activeInHierarchy && pair.Item2.go.activeInHierarchy)
+				if (!now.Contains(pair) && !pair.Item1.destroyed && !pair.Item2.destroyed && pair.Item1.go.activeInHierarchy && pair.Item2.go.activeInHierarchy)
 				{
 					left.Add(pair);
 				}
