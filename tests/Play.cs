@@ -22,11 +22,16 @@ static class Play
 		return file;
 	}
 
-	// A new launch of the game: Controller.Init runs once a launch.
-	public static void LaunchWith(string prefs, params string[] args)
+	// A new launch of the game on that saved progress: Controller.Init runs once a launch.
+	public static void Relaunch(string prefs)
 	{
 		typeof(Controller).GetField("isInitialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		Host.PrefsFile = prefs;
+	}
+
+	public static void LaunchWith(string prefs, params string[] args)
+	{
+		Relaunch(prefs);
 		Time.timeScale = 1f;
 		UnityEngine.Random.seed = 7;
 		Screen = new StringWriter();

@@ -8,10 +8,11 @@ using Xunit;
 /// </summary>
 public class ControllerRules
 {
+	readonly string prefs = Play.NewPrefs();
+
 	public ControllerRules()
 	{
-		typeof(Controller).GetField("isInitialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-		Host.PrefsFile = Play.NewPrefs();
+		Play.Relaunch(prefs);
 		Controller.Init();
 	}
 
@@ -24,7 +25,7 @@ public class ControllerRules
 		Assert.Equal(100, Controller.GetRewardVideoValue());
 		Assert.Equal(400, Controller.GetGameTime());
 		Controller.UpdateStamina();
-		typeof(Controller).GetField("isInitialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		Play.Relaunch(prefs);
 		Controller.Init();
 		Assert.Equal(500, Controller.GetStamina());
 		Assert.Equal(200, Controller.GetStaminaUpgradePrice());
