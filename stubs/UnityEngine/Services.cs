@@ -2,7 +2,6 @@
 // queries, headless.
 using System;
 using System.Collections.Generic;
-using System.IO;
 
 namespace UnityEngine
 {
