@@ -124,6 +124,8 @@ public class Enemy : MonoBehaviour
                     CheckForAttack();
                 }
             }
+
+            CheckInFront();
         }
 
         UpdateAirTime();

@@ -181,6 +181,31 @@ public class GameRules
 	}
 
 	[Fact]
+	public void ARunningCreatureTurnsAwayFromWhatIsInItsLine()
+	{
+		Play.Launch("normal");
+		Play.Do("wait 13.6");
+		Play.Do("move 0 1");
+		Play.Do("release");
+		// The runner is provoked here as the radar does it, and the radar leaves the one ahead idle.
+		Play.Shark.GetComponent<RadarSystem>().enabled = false;
+		Enemy runner = Play.Creatures(e => !e.canAttack && e.CanProvoke()).First();
+		Enemy ahead = Play.Creatures(e => e != runner && e.CanProvoke() && e.GetComponent<SWS.splineMove>() == null).First();
+		runner.transform.forward = Play.Shark.forward;
+		ahead.transform.position = runner.transform.position + runner.transform.forward * 4f;
+		runner.IsSafe = false;
+		runner.Provoked();
+		bool turned = false;
+		for (int i = 0; i < 100; i++)
+		{
+			Play.Do("wait 0.02");
+			turned |= Vector3.Dot(runner.transform.forward, Vector3.forward) < 0.9f;
+			Assert.False(ahead.collider.bounds.Contains(runner.collider.bounds.center));
+		}
+		Assert.True(turned);
+	}
+
+	[Fact]
 	public void DamageTurnsTheBarRedAt35AndKillsOnlyOnce()
 	{
 		Play.Launch("normal");
