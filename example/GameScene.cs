@@ -146,7 +146,7 @@ public static class GameScene
 
 		// Prefabs: inactive objects that the scene holds and never wakes.
 		GameObject prefabs = Make("Prefabs", null, Vector3.zero, false);
-		GameObject[] blood = { Make("Blood", prefabs.transform, Vector3.zero, false) };
+		GameObject[] blood = { Make("Blood", prefabs.transform, Vector3.zero) };
 		Enemy male = Creature("male", prefabs.transform, Vector3.zero, false, Constants.EnemyType.kEnemyMale, Constants.ExtraType.kExtraOnBeach, 20, 50, false, 0, 250, blood);
 		male.danceAnimName = "dance";
 		male.gameObject.AddComponent<SWS.splineMove>().waypoints = new Vector3[] { new Vector3(8f, 0f, 0f), Vector3.zero };

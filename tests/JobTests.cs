@@ -90,11 +90,11 @@ public class JobTests
 
 		Enemy eaten = Play.Hunt(e => e.extra == Constants.ExtraType.kExtraNone, 120f);
 		Assert.Contains(eaten, Play.Pool);
-		Play.Do("move 0 1");
-		for (int i = 0; i < 500 && eaten.gameObject.activeSelf; i++)
-		{
-			Play.Do("wait 0.02");
-		}
+		Renderer looks = eaten.GetComponentInChildren<Renderer>();
+		Assert.True(looks.isVisible);
+		Play.Do("wait 0.45");
+		Assert.False(looks.enabled);
+		Play.Do("wait 1.5");
 		Assert.False(eaten.gameObject.activeSelf);
 		Assert.True(eaten.IsFree());
 	}
