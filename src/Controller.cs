@@ -345,13 +345,12 @@ public static class Controller
     }
 
     /// <summary>
-    /// The per-type key mixes the base key, its hash, the type and the type's hash.
-    /// string.GetHashCode is not guaranteed stable across runtimes, so keys built here must be
-    /// rebuilt the same way to be read back.
+    /// The per-type key mixes the base key, its hash, the type and the type's hash. The key's hash
+    /// comes from StableHash, so a key written in one run is found again in the next.
     /// </summary>
     public static void UpdateKills(int type, int units)
     {
-		string key = killsKey + killsKey.GetHashCode() + type + type.GetHashCode();
+		string key = killsKey + StableHash(killsKey) + type + type.GetHashCode();
 		SetValue(key, units + GetValue(key));
     }
 
@@ -361,7 +360,7 @@ public static class Controller
     /// </summary>
     public static void SetAventureStars(int level, int stars)
     {
-        string key = levelKey + levelKey.GetHashCode() + level + level.GetHashCode();
+        string key = levelKey + StableHash(levelKey) + level + level.GetHashCode();
         SetValue(key, stars);
     }
 
@@ -373,7 +372,7 @@ public static class Controller
     {
         if (IsAdventureUnlocked(level) == false)
         {
-            string key = levelKey + levelKey.GetHashCode() + level + level.GetHashCode();
+            string key = levelKey + StableHash(levelKey) + level + level.GetHashCode();
             SetValue(key, -1);
         }
     }
@@ -383,7 +382,7 @@ public static class Controller
     /// </summary>
     public static bool IsAdventureUnlocked(int level)
     {
-        string key = levelKey + levelKey.GetHashCode() + level + level.GetHashCode();
+        string key = levelKey + StableHash(levelKey) + level + level.GetHashCode();
         int val = GetValue(key);
         if (val != 0 || level == 1)
         {
@@ -397,7 +396,7 @@ public static class Controller
     /// </summary>
     public static int GetLevelStars(int level)
     {
-        string key = levelKey + levelKey.GetHashCode() + level + level.GetHashCode();
+        string key = levelKey + StableHash(levelKey) + level + level.GetHashCode();
         return GetValue(key);
     }
 
@@ -443,6 +442,19 @@ public static class Controller
     static void SetStamina(int units)
     {
         SetValue(staminaKey, units);
+    }
+
+    /// <summary>
+    /// The same hash of a string in every run, unlike string.GetHashCode, which changes per process.
+    /// </summary>
+    static int StableHash(string text)
+    {
+        int hash = 0;
+        foreach (char c in text)
+        {
+            hash = unchecked(hash * 31 + c);
+        }
+        return hash;
     }
 
     static void SetValue(string key, int val)
@@ -540,7 +552,7 @@ public static class Controller
 
     public static int GetKills(int type)
     {
-		string key = killsKey + killsKey.GetHashCode() + type + type.GetHashCode();
+		string key = killsKey + StableHash(killsKey) + type + type.GetHashCode();
         return GetValue(key);
     }
 

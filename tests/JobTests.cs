@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -233,16 +235,29 @@ public class JobTests
 		Play.Do("wait 3.1");
 		Controller.UpdateStrength();
 		Assert.NotNull(Play.Hunt(e => true, 120f));
+		Controller.SetAventureStars(1, 3);
+		Controller.UnlockAdventure(2);
 		int currency = Controller.GetCurrency();
 		int kills = Controller.GetTotalKills();
+		Assert.True(kills > 0);
 
-		Play.LaunchWith(prefs, "normal");
-		Play.Do("wait 0.1");
+		// The next launch is a new process of the built example, on a copy of the same saved progress.
+		string folder = Directory.CreateTempSubdirectory().FullName;
+		File.Copy(prefs, Path.Combine(folder, "shark-prefs.txt"));
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + typeof(Program).Assembly.Location + "\" normal")
+			{ WorkingDirectory = folder, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+		using (Process game = Process.Start(start))
+		{
+			game.StandardError.ReadToEndAsync();
+			game.StandardInput.Write("wait 0.1\nstatus\n");
+			game.StandardInput.Close();
+			Assert.Contains("saved: currency " + currency + ", total kills " + kills + ", games 2, unlocked, adventures' stars 1:3 2:-1\n", game.StandardOutput.ReadToEnd());
+			game.WaitForExit();
+		}
+		Play.Relaunch(Path.Combine(folder, "shark-prefs.txt"));
+		Controller.Init();
 		Assert.Equal(26, Controller.GetStrength());
 		Assert.Equal(200, Controller.GetStrengthUpgradePrice());
-		Assert.Equal(currency, Controller.GetCurrency());
-		Assert.Equal(kills, Controller.GetTotalKills());
-		Assert.Equal(2, Controller.GetGamePlayCount());
 	}
 
 	[Fact]
