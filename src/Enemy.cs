@@ -230,7 +230,7 @@ public class Enemy : MonoBehaviour
         var num = Vector3.Distance(myTransform.position, playerTransform.position);
         var component = playerTransform.GetComponent<KTPlayer>();
         // Each damage tick rechecks state, player readiness and distance, and any failed check
-        // ends the attack through BecomeSafe instead of silently skipping a tick.
+        // stops the ticks and ends the attack through BecomeSafe instead of silently skipping a tick.
         if (state == Constants.EnemyState.kEnemyAttacking && component.CanTakeDamage() && num <= distanceCheckValue)
         {
             // Integer division: an odd damageValue loses its remainder, e.g. 7 deals 3 per tick
@@ -245,6 +245,7 @@ public class Enemy : MonoBehaviour
         }
         else
         {
+            CancelInvoke("DecreasePlayerHealth");
             BecomeSafe();
         }
     }
@@ -699,9 +700,12 @@ public class Enemy : MonoBehaviour
         }
         else if (flag)
         {
-            // The first idle name is saved before the dance replaces it, so the next Init can
-            // restore it.
-            tempAnimName = idleAnimName[0];
+            // The first idle name is saved once, before a dance first replaces it, so a later Init
+            // can restore it even after two dances in a row.
+            if (tempAnimName.Equals(string.Empty))
+            {
+                tempAnimName = idleAnimName[0];
+            }
             idleAnimName[0] = danceAnimName;
             animation.CrossFade(idleAnimName[0]);
         }

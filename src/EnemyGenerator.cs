@@ -30,10 +30,15 @@ public class EnemyGenerator : MonoBehaviour
     /// </summary>
     int maxEnemies;
     /// <summary>
-    /// Counts enemies placed and not yet reduced; PlaceEnemies adds a whole batch even if some
-    /// placements fail, and ReduceEnemies subtracts one per removal.
+    /// Counts enemies placed and not yet reduced; AddEnemy adds one per placement that succeeds, and
+    /// ReduceEnemies subtracts one per removal.
     /// </summary>
     int totalEnemies;
+    /// <summary>
+    /// Frame time summed over the rolls of one GetEnemyToAdd search; GetEnemyTypeToAdd gives up once it
+    /// passes the cap, so a search that finds no free enemy ends.
+    /// </summary>
+    float count;
     List<Enemy> enemyList;
 
     void Start()
@@ -86,6 +91,7 @@ public class EnemyGenerator : MonoBehaviour
     {
         Enemy enemy = null;
 
+        count = 0;
         Constants.EnemyType type = GetEnemyTypeToAdd(Constants.EnemyType.kEnemyNone);
         bool shouldRunAgain = true;
 
@@ -127,7 +133,6 @@ public class EnemyGenerator : MonoBehaviour
     Constants.EnemyType GetEnemyTypeToAdd(Constants.EnemyType oldType)
     {
         Constants.EnemyType type = Constants.EnemyType.kEnemyNone;
-        float count = 0;
 
         do
         {
@@ -173,9 +178,9 @@ public class EnemyGenerator : MonoBehaviour
                 type = Constants.EnemyType.kEnemyDolphin;
             }
 
-            // Time.deltaTime does not change within one call, so this caps the loop by iteration
-            // count rather than real time; with a 0.02 s frame the limit of 0.24 is passed after
-            // 13 tries.
+            // Time.deltaTime does not change within one search, so this caps the rolls of one
+            // GetEnemyToAdd by count rather than real time; with a 0.02 s frame the limit of 0.24 is
+            // passed after 13 tries.
             count += Time.deltaTime;
             float num = 0.12f;
             num *= 2;
@@ -258,8 +263,6 @@ public class EnemyGenerator : MonoBehaviour
             {
                 AddEnemy(enemyDirs[i], areInitialOnes, randVectors[i], null);
             }
-
-            totalEnemies += enemyCount;
         }
     }
 
@@ -399,6 +402,7 @@ public class EnemyGenerator : MonoBehaviour
                         enemy.transform.position = pos;
                         enemy.gameObject.SetActive(true);
                         enemy.Init(parent);
+                        totalEnemies++;
                     }
                 }
                 else
@@ -409,6 +413,7 @@ public class EnemyGenerator : MonoBehaviour
                     enemy.transform.position = pos;
                     enemy.gameObject.SetActive(true);
                     enemy.Init(null);
+                    totalEnemies++;
                     enemy.Place();
                 }
             }
@@ -418,7 +423,7 @@ public class EnemyGenerator : MonoBehaviour
     void AddSpecialEnemy(Constants.ExtraType extra, int extraCount, Constants.EnemyType parentType)
     {
         int index = 0;
-        Enemy enemy = null;
+        Enemy enemy = enemies[index];
         int ran = Random.Range(0, 15);
         bool doesExist = false;
 
@@ -536,7 +541,7 @@ public class EnemyGenerator : MonoBehaviour
             if (enemyList.Contains(enemy))
             {
                 enemyList.Remove(enemy);
-                Destroy(enemy);  
+                Destroy(enemy.gameObject);
             }
         }
     }

@@ -31,8 +31,7 @@ public class FollowTarget : MonoBehaviour
         // Lerping by deltaTime closes only a share of the gap each frame, so the follower trails
         // behind the target rather than snapping to it.
         myTransform.position = Vector3.Lerp(myTransform.position, pos, Time.deltaTime);
-        // Euler angles are lerped one component at a time, so a wrap from 359 to 0 degrees swings
-        // the long way round.
-        myTransform.eulerAngles = Vector3.Lerp(myTransform.eulerAngles, eulerAngles, Time.deltaTime);
+        // The rotation is lerped as a whole, so a wrap from 359 to 0 degrees turns the short way.
+        myTransform.rotation = Quaternion.Lerp(myTransform.rotation, Quaternion.Euler(eulerAngles), Time.deltaTime);
 	}
 }

@@ -184,7 +184,7 @@ public class GameController : MonoBehaviour
 
     void OnDestroy()
     {
-        if (sharedInstance != null)
+        if (sharedInstance == this)
         {
             Destroy(sharedInstance);
         }

@@ -74,6 +74,10 @@ public class JobTests
 		Vector3 trail = follower.position;
 		Play.Do("wait 3");
 		Assert.True(Vector3.Distance(follower.position, Play.Shark.position) < Vector3.Distance(trail, Play.Shark.position));
+		// From facing west to just east of north: the follower turns the short way, across north.
+		Play.Do("move 0.17 0.98");
+		Play.Do("wait 2");
+		Assert.True(Vector3.Dot(follower.forward, Play.Shark.forward) > 0.9f);
 	}
 
 	[Fact]
@@ -223,6 +227,9 @@ public class JobTests
 		Assert.Equal(1f, Time.timeScale);
 
 		Play.Launch("normal");
+		// A second controller going away leaves the scene's own one in place.
+		Object.Destroy(Object.Instantiate(Play.Game).gameObject);
+		Play.Do("wait 0.02");
 		Assert.False(Play.Do("click UpgradesPressed"));
 		Assert.True(Controller.shouldSwitchToUpgrades);
 	}

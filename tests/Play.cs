@@ -22,10 +22,11 @@ static class Play
 		return file;
 	}
 
-	// A new launch of the game on that saved progress: Controller.Init runs once a launch.
+	// A new launch of the game on that saved progress: Controller.Init runs once a launch, and no stick is held.
 	public static void Relaunch(string prefs)
 	{
 		typeof(Controller).GetField("isInitialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		typeof(Program).GetField("joystick", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		Host.PrefsFile = prefs;
 	}
 

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -96,7 +97,7 @@ public class ControllerRules
 
 /// <summary>
 /// The rules that the scene's jobs rest on: adventure counting, game over, the generator's batches and
-/// pool, and a creature's damage.
+/// pool, and a creature's damage, attack and dance.
 /// </summary>
 public class GameRules
 {
@@ -139,27 +140,88 @@ public class GameRules
 	}
 
 	[Fact]
-	public void BatchesAreThreeToFiveUntilFiveOrFewerSlotsAreLeftThenOne()
+	public void BatchesAreUpToFiveUntilFiveOrFewerSlotsAreLeftThenOneAndOnlyThePlacedCount()
 	{
 		Play.Launch("normal");
+		// The editor's maxima for people on the beach alone: seven, for eight beach points.
+		EnemyGenerator generator = Play.Game.enemyGenerator;
+		generator.maxFemaleSwimmer1 = generator.maxFemaleBeach = generator.maxFemaleLand = generator.maxSmallShark = 0;
+		generator.maxBigShark = generator.maxEagle = generator.maxTurtles = generator.maxDolphins = 0;
+		generator.maxMale = 7;
 		Play.Do("wait 3.6");
 		FieldInfo total = typeof(EnemyGenerator).GetField("totalEnemies", BindingFlags.Instance | BindingFlags.NonPublic);
-		int last = (int)total.GetValue(Play.Game.enemyGenerator);
-		Assert.InRange(last, 3, 5);
+		int last = (int)total.GetValue(generator);
+		Assert.InRange(last, 1, 5);
 		bool sawSingle = false;
 		for (int frame = 0; frame < 10000; frame++)
 		{
 			Play.Do("wait 0.02");
-			int now = (int)total.GetValue(Play.Game.enemyGenerator);
+			int now = (int)total.GetValue(generator);
+			Assert.Equal(Play.Pool.Count(e => !e.IsFree()), now);
 			if (now > last)
 			{
-				Assert.Equal(38 - last > 5, now - last >= 3);
-				Assert.InRange(now - last, 1, 5);
-				sawSingle |= now - last == 1;
+				Assert.InRange(now - last, 1, 7 - last > 5 ? 5 : 1);
+				sawSingle |= 7 - last <= 5;
 			}
 			last = now;
 		}
 		Assert.True(sawSingle);
+	}
+
+	[Fact]
+	public async Task ABatchGivesUpWhenNoPooledCreatureIsFree()
+	{
+		Play.Launch("normal");
+		Play.Do("wait 3.6");
+		// Every pooled creature is taken out as placing does, while fewer than the maxima are counted.
+		foreach (Enemy e in Play.Pool.Where(e => e.IsFree()))
+		{
+			e.gameObject.SetActive(true);
+			e.Init(null);
+		}
+		Task batch = Task.Run(() => Play.Do("wait 10"));
+		Assert.Same(batch, await Task.WhenAny(batch, Task.Delay(30000)));
+	}
+
+	[Fact]
+	public void ADancerTakenAgainFromThePoolGetsItsOwnIdleBack()
+	{
+		Play.Launch("normal");
+		Play.Do("wait 3.6");
+		Enemy male = Play.Pool.First(e => e.Type == Constants.EnemyType.kEnemyMale);
+		for (int i = 0; i < 40; i++)
+		{
+			male.Reset();
+			male.gameObject.SetActive(true);
+			male.Init(null);
+			Assert.Equal(male.animation.playing == "dance" ? "dance" : "idle", male.idleAnimName[0]);
+		}
+	}
+
+	[Fact]
+	public void AnAttackThatEndsStopsItsBitesSoTheNextChaseGoesOn()
+	{
+		Play.Launch("normal");
+		Play.Do("wait 3.6");
+		// The attacker is taken from the pool as placing does, and provoked as the radar does it.
+		Play.Shark.GetComponent<RadarSystem>().enabled = false;
+		Enemy attacker = Play.Pool.First(e => e.Type == Constants.EnemyType.kEnemySmallShark && e.IsFree());
+		attacker.transform.position = Play.Shark.position + Vector3.right * 8f;
+		attacker.gameObject.SetActive(true);
+		attacker.Init(null);
+		attacker.IsSafe = false;
+		attacker.Provoked();
+		Play.Do("wait 0.3");
+		Assert.Equal("attack", attacker.animation.playing);
+		attacker.transform.position = Play.Shark.position + Vector3.right * 15f;
+		Play.Do("wait 0.6");
+		Assert.True(attacker.CanProvoke());
+		attacker.transform.position = Play.Shark.position + Vector3.right * 25f;
+		attacker.IsSafe = false;
+		attacker.Provoked();
+		Play.Do("wait 1");
+		Assert.False(attacker.IsSafe);
+		Assert.Equal("run", attacker.animation.playing);
 	}
 
 	[Fact]
@@ -175,9 +237,9 @@ public class GameRules
 			Play.Steer(Play.Shark.position - body.transform.position, 0f);
 		}
 		Play.Do("wait 0.1");
-		Assert.False(body.activeSelf);
+		Assert.True(body == null);
 		Assert.True(eaten == null);
-		Assert.Equal(37, Play.Pool.Count(e => e != null));
+		Assert.Equal(37, Play.Pool.Length);
 	}
 
 	[Fact]
