@@ -131,10 +131,9 @@ public class Enemy : MonoBehaviour
         UpdateAirTime();
         // The local height is clamped to at least minYPos each frame, so the creature can never
         // sink below that level even while falling.
-        var yPos = minYPos;
-        if (myTransform.localPosition.y < yPos)
+        if (myTransform.localPosition.y < minYPos)
         {
-            myTransform.localPosition = new Vector3(myTransform.localPosition.x, yPos, myTransform.localPosition.z);
+            myTransform.localPosition = new Vector3(myTransform.localPosition.x, minYPos, myTransform.localPosition.z);
         }
 
         // Pitch is forced to zero every frame so the body stays level on slopes and while the
@@ -173,8 +172,8 @@ public class Enemy : MonoBehaviour
 
     private void CheckForAttack()
     {
-        var num = Vector3.Distance(myTransform.position, playerTransform.position);
-        if (num <= distanceCheckValue)
+        var distance = Vector3.Distance(myTransform.position, playerTransform.position);
+        if (distance <= distanceCheckValue)
         {
             if (state != Constants.EnemyState.kEnemyAttacking)
             {
@@ -182,7 +181,6 @@ public class Enemy : MonoBehaviour
                 animation[attackAnimName].speed = attackAnimSpeed;
                 CancelInvoke("ContinueIdleAnimation");
                 animation.CrossFade(attackAnimName);
-                var component = playerTransform.GetComponent<KTPlayer>();
                 // Any earlier damage schedule is cancelled first so re-entering the attack state
                 // never stacks two repeating damage calls.
                 CancelInvoke("DecreasePlayerHealth");
@@ -203,7 +201,7 @@ public class Enemy : MonoBehaviour
             targetDir = Vector3.Normalize(playerTransform.position - myTransform.position);
             myTransform.forward = Vector3.Slerp(myTransform.forward, targetDir, Time.deltaTime*2f);
         }
-        else if (state == Constants.EnemyState.kEnemyAttacking && num >= distanceCheckValue*2f)
+        else if (state == Constants.EnemyState.kEnemyAttacking && distance >= distanceCheckValue*2f)
         {
             CancelInvoke("DecreasePlayerHealth");
             BecomeSafe();
@@ -217,8 +215,8 @@ public class Enemy : MonoBehaviour
 
     private void CheckForPlayerRotation()
     {
-        var component = playerTransform.GetComponent<KTPlayer>();
-        shouldStopLooking = component.MakeLookAt(gameObject.GetComponent<Enemy>());
+        var player = playerTransform.GetComponent<KTPlayer>();
+        shouldStopLooking = player.MakeLookAt(gameObject.GetComponent<Enemy>());
         if (type == Constants.EnemyType.kEnemyDolphin || type == Constants.EnemyType.kEnemyOctopus || type == Constants.EnemyType.kEnemyOrca || type == Constants.EnemyType.kEnemyTurtle)
         {
             myRigidbody.constraints = RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePositionY;
@@ -227,16 +225,16 @@ public class Enemy : MonoBehaviour
 
     private void DecreasePlayerHealth()
     {
-        var num = Vector3.Distance(myTransform.position, playerTransform.position);
-        var component = playerTransform.GetComponent<KTPlayer>();
+        var distance = Vector3.Distance(myTransform.position, playerTransform.position);
+        var player = playerTransform.GetComponent<KTPlayer>();
         // Each damage tick rechecks state, player readiness and distance, and any failed check
         // stops the ticks and ends the attack through BecomeSafe instead of silently skipping a tick.
-        if (state == Constants.EnemyState.kEnemyAttacking && component.CanTakeDamage() && num <= distanceCheckValue)
+        if (state == Constants.EnemyState.kEnemyAttacking && player.CanTakeDamage() && distance <= distanceCheckValue)
         {
             // Integer division: an odd damageValue loses its remainder, e.g. 7 deals 3 per tick
             // and 6 per full clip.
             GameController.SharedController().ApplyPlayerDamage(damageValue / 2);
-            component.TakeDamage();
+            player.TakeDamage();
             CheckForPlayerRotation();
             if (attackSource && !myTransform.name.Equals("octopus_anim_fbxBig") && !attackSource.isPlaying)
             {
@@ -252,21 +250,21 @@ public class Enemy : MonoBehaviour
 
     private void CheckInFront()
     {
-        var num = 0f;
+        var yOffset = 0f;
         if (isSmall)
         {
-            num = collider.bounds.extents.y/2f*smallColliderMultiplier;
+            yOffset = collider.bounds.extents.y/2f*smallColliderMultiplier;
         }
         else
         {
-            num = -(collider.bounds.extents.y/2f);
+            yOffset = -(collider.bounds.extents.y/2f);
         }
 
         RaycastHit raycastHit;
         // The line starts above the collider centre for small creatures and below it for large
         // ones; Reset puts lineCastEnd at the same height, so the cast runs level.
-        var flag = Physics.Linecast(new Vector3(collider.bounds.center.x, collider.bounds.center.y + num, collider.bounds.center.z), lineCastEnd.position, out raycastHit);
-        if (flag)
+        var isBlocked = Physics.Linecast(new Vector3(collider.bounds.center.x, collider.bounds.center.y + yOffset, collider.bounds.center.z), lineCastEnd.position, out raycastHit);
+        if (isBlocked)
         {
             // Hitting itself never counts; the player only blocks the path while not attacking, so
             // an attacker is never turned away from its target.
@@ -292,15 +290,15 @@ public class Enemy : MonoBehaviour
     {
         if (!isSafe)
         {
-            var num = Vector3.Distance(myTransform.position, playerTransform.position);
-            var num2 = 100f;
+            var distance = Vector3.Distance(myTransform.position, playerTransform.position);
+            var giveUpDistance = 100f;
             // Attackers give up when more than 30 units away, others only beyond 100.
             if (canAttack)
             {
-                num2 = 30f;
+                giveUpDistance = 30f;
             }
 
-            if (num > num2)
+            if (distance > giveUpDistance)
             {
                 BecomeSafe();
             }
@@ -324,8 +322,8 @@ public class Enemy : MonoBehaviour
 
     private bool isPlayerOnLeft()
     {
-        var vector = myTransform.InverseTransformPoint(playerTransform.position);
-        return vector.x < 0f;
+        var localPlayerPos = myTransform.InverseTransformPoint(playerTransform.position);
+        return localPlayerPos.x < 0f;
     }
 
     private void CalculateInitialDirection()
@@ -342,22 +340,22 @@ public class Enemy : MonoBehaviour
 
     private void CalculateMoveDirection()
     {
-        var v = myTransform.position - playerTransform.position;
-        v.Normalize();
-        var vector = myTransform.InverseTransformDirection(myTransform.forward);
+        var awayFromPlayer = myTransform.position - playerTransform.position;
+        awayFromPlayer.Normalize();
+        var localForward = myTransform.InverseTransformDirection(myTransform.forward);
         // Sideways steering is only recalculated when the height difference is noticeable;
         // otherwise the previous target direction is kept.
-        if (v.y > 0.02f || v.y < -0.02f)
+        if (awayFromPlayer.y > 0.02f || awayFromPlayer.y < -0.02f)
         {
             if (isPlayerOnLeft())
             {
                 // The sideways component of 0.4 points away from the player's side, so a
                 // non-attacking enemy drifts away rather than toward the player.
-                targetDir = myTransform.TransformDirection(new Vector3(0.4f, vector.y, vector.z));
+                targetDir = myTransform.TransformDirection(new Vector3(0.4f, localForward.y, localForward.z));
             }
             else
             {
-                targetDir = myTransform.TransformDirection(new Vector3(-0.4f, vector.y, vector.z));
+                targetDir = myTransform.TransformDirection(new Vector3(-0.4f, localForward.y, localForward.z));
             }
         }
     }
@@ -391,13 +389,13 @@ public class Enemy : MonoBehaviour
             // -4; in any other state it drops straight at 50.
             if (inAirTime > 0.5f)
             {
-                var num = myRigidbody.velocity.z*1.0f;
-                if (num > 0f)
+                var fallSpeed = myRigidbody.velocity.z;
+                if (fallSpeed > 0f)
                 {
-                    num *= -1f;
+                    fallSpeed *= -1f;
                 }
 
-                var velocity = new Vector3(myRigidbody.velocity.x, num, myRigidbody.velocity.z);
+                var velocity = new Vector3(myRigidbody.velocity.x, fallSpeed, myRigidbody.velocity.z);
                 if (state != Constants.EnemyState.kEnemyRunning)
                 {
                     velocity = new Vector3(0f, -50f, 0f);
@@ -414,9 +412,9 @@ public class Enemy : MonoBehaviour
         var ray = new Ray(collider.bounds.center, Vector3.down);
         if (Physics.Raycast(ray, out raycastHit, collider.bounds.extents.y*2f))
         {
-            var quaternion = Quaternion.FromToRotation(myTransform.up, raycastHit.normal)*myTransform.rotation;
-            quaternion.eulerAngles = new Vector3(quaternion.eulerAngles.x, quaternion.eulerAngles.y, myTransform.rotation.z);
-            myTransform.rotation = Quaternion.Lerp(myTransform.rotation, quaternion, Time.deltaTime*4f);
+            var slopeRotation = Quaternion.FromToRotation(myTransform.up, raycastHit.normal)*myTransform.rotation;
+            slopeRotation.eulerAngles = new Vector3(slopeRotation.eulerAngles.x, slopeRotation.eulerAngles.y, myTransform.rotation.z);
+            myTransform.rotation = Quaternion.Lerp(myTransform.rotation, slopeRotation, Time.deltaTime*4f);
         }
     }
 
@@ -494,7 +492,7 @@ public class Enemy : MonoBehaviour
     private IEnumerator ShowBloodEffect()
     {
         yield return new WaitForSeconds(0.2f);
-        var component =
+        var bloodEffect =
             Instantiate(bloodEffects[Random.Range(0, bloodEffects.Length)]) as GameObject;
         var yDec = 0.5f;
         if (type == Constants.EnemyType.kEnemyTurtle || type == Constants.EnemyType.kEnemyDolphin || type == Constants.EnemyType.kEnemyOrca)
@@ -504,18 +502,18 @@ public class Enemy : MonoBehaviour
         {
             yDec = 2f;
         }
-        component.transform.position = new Vector3(transform.position.x, transform.position.y - yDec, transform.position.z);
+        bloodEffect.transform.position = new Vector3(transform.position.x, transform.position.y - yDec, transform.position.z);
         // A freshly instantiated prefab is active when the prefab is saved active, so it is
         // switched off and on again to restart its effect.
-        if (component.activeSelf)
+        if (bloodEffect.activeSelf)
         {
             StopCoroutine("StopBlood");
-            component.SetActive(false);
+            bloodEffect.SetActive(false);
             StartCoroutine(TurnOffRenderer());
         }
 
-        component.SetActive(true);
-        StartCoroutine(StopBlood(component));
+        bloodEffect.SetActive(true);
+        StartCoroutine(StopBlood(bloodEffect));
     }
 
     private IEnumerator StopBlood(GameObject bloodEffect)
@@ -612,14 +610,14 @@ public class Enemy : MonoBehaviour
         typeNumber = GameController.SharedController().GetEnemyTypeNumber(type);
         animation[runningAnimName].speed = runAnimSpeed;
         myRigidbody.constraints = RigidbodyConstraints.FreezeRotation;
-        var num = 0f;
+        var yOffset = 0f;
         if (isSmall)
         {
-            num = collider.bounds.extents.y / 2f*smallColliderMultiplier;
+            yOffset = collider.bounds.extents.y / 2f*smallColliderMultiplier;
         }
         else
         {
-            num = -(collider.bounds.extents.y/2f);
+            yOffset = -(collider.bounds.extents.y/2f);
         }
 
         if (gameObject.GetComponentInChildren<Renderer>() && !gameObject.GetComponentInChildren<Renderer>().enabled)
@@ -627,7 +625,7 @@ public class Enemy : MonoBehaviour
             gameObject.GetComponentInChildren<Renderer>().enabled = true;
         }
 
-        lineCastEnd.position = new Vector3(lineCastEnd.position.x, collider.bounds.center.y + num, lineCastEnd.position.z);
+        lineCastEnd.position = new Vector3(lineCastEnd.position.x, collider.bounds.center.y + yOffset, lineCastEnd.position.z);
         if (createdAtRunTime)
         {
             gameObject.SetActive(false);
@@ -652,14 +650,14 @@ public class Enemy : MonoBehaviour
         energyBar.gameObject.SetActive(true);
         energyBar.SetValueMax(maxHealth);
         energyBar.SetValueCurrent(health);
-        var component = energyBar.gameObject.GetComponent<EnergyBarToolkit.FilledRenderer3D>();
-        component.textureBarColor = Color.green;
+        var barRenderer = energyBar.gameObject.GetComponent<EnergyBarToolkit.FilledRenderer3D>();
+        barRenderer.textureBarColor = Color.green;
         // Removal is checked every 2 seconds for attackers and every 5 for others, starting after
         // the same delay.
-        var num = 5;
+        var removalInterval = 5;
         if (canAttack)
         {
-            num = 2;
+            removalInterval = 2;
         }
 
         if (type == Constants.EnemyType.kEnemyFemaleSwimmer)
@@ -667,19 +665,19 @@ public class Enemy : MonoBehaviour
             isSwimming = true;
         }
 
-        var flag = false;
+        var shouldDance = false;
         if (!danceAnimName.Equals(string.Empty))
         {
             // Range(0, 10) returns 0 to 9, so values 6 to 9 pick the dance, a 40% chance when a
             // dance clip is set.
-            var num2 = Random.Range(0, 10);
-            if (num2 > 5)
+            var roll = Random.Range(0, 10);
+            if (roll > 5)
             {
-                flag = true;
+                shouldDance = true;
             }
         }
 
-        if (GetComponent<splineMove>() && !flag)
+        if (GetComponent<splineMove>() && !shouldDance)
         {
             GetComponent<splineMove>().StartMove();
             // The original idle name saved by an earlier dance is restored, so a pooled enemy does
@@ -698,7 +696,7 @@ public class Enemy : MonoBehaviour
                 animation.CrossFade(runningAnimName);
             }
         }
-        else if (flag)
+        else if (shouldDance)
         {
             // The first idle name is saved once, before a dance first replaces it, so a later Init
             // can restore it even after two dances in a row.
@@ -716,7 +714,7 @@ public class Enemy : MonoBehaviour
         }
 
         isRemoveCalled = false;
-        InvokeRepeating("CheckForRemoval", num, num);
+        InvokeRepeating("CheckForRemoval", removalInterval, removalInterval);
     }
 
     public void Place()
@@ -803,10 +801,10 @@ public class Enemy : MonoBehaviour
             }
             else if (health <= 35)
             {
-                var component = energyBar.gameObject.GetComponent<EnergyBarToolkit.FilledRenderer3D>();
-                if (component.textureBarColor != Color.red)
+                var barRenderer = energyBar.gameObject.GetComponent<EnergyBarToolkit.FilledRenderer3D>();
+                if (barRenderer.textureBarColor != Color.red)
                 {
-                    component.textureBarColor = Color.red;
+                    barRenderer.textureBarColor = Color.red;
                 }
             }
         }
