@@ -82,8 +82,7 @@ public class GameController : MonoBehaviour
         UpdateData(0);
         state = Constants.GameState.kGameStateNotStarted;
 
-        Constants.ExtraType extra = Constants.ExtraType.kExtraNone;
-        adventuresExtra = extra;
+        adventuresExtra = Constants.ExtraType.kExtraNone;
         adventuresEnemyParent = Constants.EnemyType.kEnemyNone;
 
         if (Controller.GetGameType() != Constants.GameType.kGameTypeAdventures)
@@ -104,13 +103,12 @@ public class GameController : MonoBehaviour
             string heading = data.Heading();
             string description = data.Description();
             adventuresCompleteBonus = data.BonusValue();
-            extra = data.Extra();
             extraCount = data.ExtraCount();
-            adventuresExtra = extra;
+            adventuresExtra = data.Extra();
             // Kill counts and target types are read in parallel by index, so TargetType must be at
             // least as long as KillCount. TargetType()[0] also assumes the array is not empty.
-            adventuresCompleteValues = new int[(data.KillCount()).Length];
-            adventuresEnemyTypes = new Constants.EnemyType[(data.TargetType()).Length];
+            adventuresCompleteValues = new int[data.KillCount().Length];
+            adventuresEnemyTypes = new Constants.EnemyType[data.TargetType().Length];
             adventuresEnemyParent = data.TargetType()[0];
             gameOverMessage = data.GetMessage();
             
@@ -162,8 +160,8 @@ public class GameController : MonoBehaviour
     IEnumerator EnableComps()
     {
         yield return new WaitForSeconds(0.5f);
-        ((KTCamera)Camera.main.GetComponent(typeof(KTCamera))).enabled = true;
-        ((RadarSystem)player.GetComponent(typeof(RadarSystem))).enabled = true;
+        Camera.main.GetComponent<KTCamera>().enabled = true;
+        player.GetComponent<RadarSystem>().enabled = true;
         CallEnemyGenerator();
     }
 	
@@ -255,13 +253,8 @@ public class GameController : MonoBehaviour
 
     void UpdateGameOverUI()
     {
-        int val = Controller.GetGamePlayCount();
-        float yPos = 0.0f;
-
-        yPos = gameOverNormalYPos;
-
-        gameOverSpriteTransform.transform.localPosition = new Vector3(gameOverSpriteTransform.localPosition.x,
-                                                                      yPos, gameOverSpriteTransform.localPosition.z);
+        gameOverSpriteTransform.localPosition = new Vector3(gameOverSpriteTransform.localPosition.x,
+                                                            gameOverNormalYPos, gameOverSpriteTransform.localPosition.z);
     }
 
     void LoadLevel(string levelName)
@@ -323,9 +316,9 @@ public class GameController : MonoBehaviour
     void Move(Vector2 movingVal, float yAxis)
     {
         Constants.PlayerState playerState = Constants.PlayerState.kPlayerWalking;
-        float runningxAxisVal = 0.5f;
+        float runningYAxisVal = 0.5f;
         // Pushing the joystick at least half forward switches the player from walking to running.
-        if (yAxis >= runningxAxisVal)
+        if (yAxis >= runningYAxisVal)
         {
             playerState = Constants.PlayerState.kPlayerRunning;
         }
@@ -364,16 +357,12 @@ public class GameController : MonoBehaviour
 
     public int GetEnemyTypeNumber(Constants.EnemyType type)
     {
-        int value = (int)type;
-
-        return value;
+        return (int)type;
     }
 
     public string GetEnemyTag(Constants.EnemyType type)
     {
-        string value = string.Empty;
-
-        return value;
+        return string.Empty;
     }
 
     public void UpdateData(int val, Constants.EnemyType type = Constants.EnemyType.kEnemyNone, 
