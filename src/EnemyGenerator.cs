@@ -38,7 +38,7 @@ public class EnemyGenerator : MonoBehaviour
     /// Frame time summed over the rolls of one GetEnemyToAdd search; GetEnemyTypeToAdd gives up once it
     /// passes the cap, so a search that finds no free enemy ends.
     /// </summary>
-    float count;
+    float searchTime;
     List<Enemy> enemyList;
 
     void Start()
@@ -91,7 +91,7 @@ public class EnemyGenerator : MonoBehaviour
     {
         Enemy enemy = null;
 
-        count = 0;
+        searchTime = 0;
         Constants.EnemyType type = GetEnemyTypeToAdd(Constants.EnemyType.kEnemyNone);
         bool shouldRunAgain = true;
 
@@ -181,10 +181,8 @@ public class EnemyGenerator : MonoBehaviour
             // Time.deltaTime does not change within one search, so this caps the rolls of one
             // GetEnemyToAdd by count rather than real time; with a 0.02 s frame the limit of 0.24 is
             // passed after 13 tries.
-            count += Time.deltaTime;
-            float num = 0.12f;
-            num *= 2;
-            if (count > num)
+            searchTime += Time.deltaTime;
+            if (searchTime > 0.24f)
             {
                 type = Constants.EnemyType.kEnemyNone;
                 break;
@@ -310,7 +308,7 @@ public class EnemyGenerator : MonoBehaviour
         }
         
         Transform parent = null;
-        bool shouldUserPoints = true;
+        bool shouldUsePoints = true;
         if (enemy != null)
         {
             Vector3 pos = Vector3.zero;
@@ -383,7 +381,7 @@ public class EnemyGenerator : MonoBehaviour
             }
             else
             {
-                shouldUserPoints = false;
+                shouldUsePoints = false;
                 pos = GameController.SharedController().player.transform.TransformPoint(dir * GetAddValue(areInitialOnes));
                 pos.x += addVector.x;
                 pos.z += addVector.y;
@@ -394,7 +392,7 @@ public class EnemyGenerator : MonoBehaviour
             // and free.
             if (pos != Vector3.zero)
             {
-                if (shouldUserPoints)
+                if (shouldUsePoints)
                 {
                     if (parent != null && parent.CompareTag("Untagged"))
                     {
@@ -423,7 +421,6 @@ public class EnemyGenerator : MonoBehaviour
     void AddSpecialEnemy(Constants.ExtraType extra, int extraCount, Constants.EnemyType parentType)
     {
         int index = 0;
-        Enemy enemy = enemies[index];
         int ran = Random.Range(0, 15);
         bool doesExist = false;
 
@@ -478,7 +475,7 @@ public class EnemyGenerator : MonoBehaviour
         pos4.z += addVec.y;
 
         AddSpecialEnemy(enemies[index], pos1);
-        AddSpecialEnemy(enemy, pos2);
+        AddSpecialEnemy(enemies[index], pos2);
         AddSpecialEnemy(enemies[index], pos3);
         if (doesExist)
         {
